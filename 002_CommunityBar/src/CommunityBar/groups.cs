@@ -1,0 +1,176 @@
+using System;
+using System.Collections;
+using Collabrary;
+using System.Windows.Forms;
+using SideItem;
+
+namespace CommunityBar
+{
+    #region event stuff
+    public class ItemChangeEventArgs : EventArgs
+    {
+        ItemStub item;
+        public ItemChangeEventArgs(ItemStub item)
+        {
+            this.item = item;
+        }
+
+        public ItemStub Item { get { return item; } }
+    }
+
+    public class ItemRemoveEventArgs : EventArgs
+    {
+        private string key;
+        public ItemRemoveEventArgs(string key)
+        {
+            this.key = key;
+        }
+        public string Key { get { return this.key; } }
+    }
+    #endregion
+
+    /// <summary>
+    /// a group is a collection of social items owned by the
+    /// group.
+    /// </summary>
+    public class Group
+    {
+        #region members
+        private SharedDictionary sd;
+        private Subscription itemChange;
+        private string key; // in the sd tree.
+        private ArrayList items; // collection of all the items
+        private Person owner;
+        #endregion
+
+        #region creation
+        public static void CreateGroup(SharedDictionary sd,
+            Person owner, string groupName)
+        {
+            // Each group lives under /groups/ with a fresh GUID as its key. The node's value is
+            // the group name, which Name reads back, and the owner's key is stored under member#.
+            string ikey = "/groups/" + sd.NewGuid();
+            sd[ikey] = groupName;
+            sd[ikey + "/member#"] = owner.Key;
+        }
+        #endregion
+
+        #region adding more children and removing itself
+        /// <summary>
+        /// Add a new item to the group.
+        /// </summary>
+        /// <param name="type">An item type.</param>
+        public void CreateItem(string type)
+        {
+            ItemStub.CreateItem(sd, type, owner, this);
+        }
+        #endregion
+
+        #region events and handlers
+
+        public event 
+            AddItemChangeEventHandler addItemChange;
+
+        public event 
+            DeleteItemChangeEventHandler deleteItemChange;
+
+        #endregion
+
+        #region properties
+
+        public override string ToString()
+        {
+            return Name;
+        }
+
+        /// <summary>
+        /// The name of the group, accessed from the
+        /// shared dictionary.
+        /// </summary>
+        public string Name 
+        {
+            get 
+            {
+                string name = (string) sd[Key];
+                return name;
+            }
+        }
+
+        public string Key {  get { return key; } }
+        /// <summary>
+        /// Property by which one can access the items.
+        /// </summary>
+        public ArrayList Items { get { return items; } }
+        #endregion
+
+        public void AddMember(Person person)
+        {
+            // This writes to the same member# path that CreateGroup used for the owner.
+            sd[Key + "/member#"] = person.Key;
+        }
+
+        #region infrastructure for event delegation
+
+        public void AddItem(ItemStub item)
+        {
+            Items.Add(item);
+        }
+              
+        public void DeleteGroup()
+        {
+            // cleanup the items
+            ArrayList _items = Items;
+            // Items are deleted while the group node still exists; clearing the node comes last.
+            foreach (ItemStub item in _items)
+            {
+                item.Delete();
+            }
+            // destroy the tree in the shared dictionary
+            sd[key] = null;
+        }
+
+        private void itemChange_Notified(string Key,
+            string instance, object val, SubscriptionNotifyStyle reason,
+            object prev)
+        {
+            // On ValueSet, val is the new item's key. A stub is built and added to Items before
+            // listeners are told.
+            if(reason == SubscriptionNotifyStyle.ValueSet)
+            {
+                ItemStub item = new ItemStub(sd, this, owner, (string) val);
+                AddItem(item);
+                ItemChangeEventArgs itemChangeEventArgs = 
+                    new ItemChangeEventArgs(item);
+                OnAddItemChange(itemChangeEventArgs);
+            }
+            else if (reason == SubscriptionNotifyStyle.TreePruned)
+            {
+                // On TreePruned, the removed item's key is taken from prev.
+                ItemRemoveEventArgs e = new ItemRemoveEventArgs((string) prev);
+                OnDeleteItemChange(e);
+            }
+
+        }
+
+        private void OnAddItemChange(ItemChangeEventArgs e)
+        {
+            // The null check avoids invoking an event that has no subscribers.
+            if (addItemChange != null)
+                addItemChange(this, e);
+        }
+
+        private void OnDeleteItemChange(ItemRemoveEventArgs e)
+        {
+            if (deleteItemChange != null)
+                deleteItemChange(this, e);
+        }
+
+
+        #endregion
+
+        public ItemFactory ItemFactory
+        {
+            get { return global::CommunityBar.ItemFactory.GetItemFactory(sd); }
+        }
+    }
+}
