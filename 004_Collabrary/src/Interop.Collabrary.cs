@@ -119,6 +119,29 @@ namespace Collabrary {
     [DefaultMember("Frame")]
     public class CameraClass : Camera, ICamera, CameraEvents_Event {
         
+        [DispId(1)]
+        public virtual extern int FrameRate {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            set;
+        }
+        
+        [DispId(2)]
+        public virtual extern int Width {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
+        
+        [DispId(3)]
+        public virtual extern int Height {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
+        
+        [DispId(1)]
+        public virtual extern event CameraEvents_CapturedEventHandler Captured;
+        
         [DispId(6)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         public virtual extern void ShowDisplayDialog();
@@ -163,11 +186,9 @@ namespace Collabrary {
     /// parameter list must match the Captured sink method.
     /// </summary>
     [ComVisible(false)]
-    [TypeLibType(TypeLibTypeFlags.FHidden)]
     public delegate void CameraEvents_CapturedEventHandler([In()] [MarshalAs(UnmanagedType.Interface)] IPhoto Frame);
     
     [ComVisible(false)]
-    [TypeLibType(TypeLibTypeFlags.FHidden)]
     public delegate void CameraEvents_DeviceChangedEventHandler([In()] bool Connected);
     
     /// <summary>
@@ -272,6 +293,30 @@ namespace Collabrary {
     [TypeLibType(TypeLibTypeFlags.FCanCreate)]
     [ClassInterface(ClassInterfaceType.None)]
     public class FaceTrackerClass : FaceTracker, IFaceTracker {
+        
+        [DispId(3)]
+        public virtual extern int x {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
+        
+        [DispId(4)]
+        public virtual extern int y {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
+        
+        [DispId(5)]
+        public virtual extern int Width {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
+        
+        [DispId(6)]
+        public virtual extern int length {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
         
         [DispId(1)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
@@ -480,6 +525,26 @@ namespace Collabrary {
     [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
     [DefaultMember("Frame")]
     public interface ICamera {
+        
+        [DispId(1)]
+        int FrameRate {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            set;
+        }
+        
+        [DispId(2)]
+        int Width {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
+        
+        [DispId(3)]
+        int Height {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            get;
+        }
         
         [DispId(6)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]

@@ -1,0 +1,71 @@
+// Stand-in for the native Collabrary library's face tracker: it follows the colour it learned.
+namespace Collabrary {
+    using System;
+    
+    
+    public class ColourFaceTracker : FaceTracker {
+        
+        private int colour;
+        
+        private int centreX;
+        
+        private int centreY;
+        
+        private int halfWidth;
+        
+        private int halfLength;
+        
+        /// <summary>
+        /// Learns the mean colour inside the box.
+        /// </summary>
+        public void Init(IPhoto p, int left, int lop, int right, int bottom) {
+            PhotoClass photo = (PhotoClass)p;
+            long[] sums = new long[3];
+            for (int y = lop; y < bottom; y++)
+                for (int x = left; x < right; x++)
+                    for (int c = 0; c < 3; c++)
+                        sums[c] += (photo.Pixel(x, y) >> (8 * c)) & 0xFF;
+            long count = Math.Max(1, (right - left) * (bottom - lop));
+            colour = (int)(sums[2] / count << 16 | sums[1] / count << 8 | sums[0] / count);
+        }
+        
+        /// <summary>
+        /// Finds the pixels near the learned colour: x and y are their centre, y counted from the
+        /// bottom, Width and length half their extents.
+        /// </summary>
+        public void Update(IPhoto p) {
+            PhotoClass photo = (PhotoClass)p;
+            int left = int.MaxValue, top = int.MaxValue, right = -1, bottom = -1;
+            for (int y = 0; y < photo.Height; y++)
+                for (int x = 0; x < photo.Width; x++)
+                    if (PhotoClass.Distance(photo.Pixel(x, y), colour) < 60) {
+                        left = Math.Min(left, x);
+                        right = Math.Max(right, x);
+                        top = Math.Min(top, y);
+                        bottom = Math.Max(bottom, y);
+                    }
+            if (right < 0)
+                return;
+            centreX = (left + right) / 2;
+            centreY = photo.Height - (top + bottom) / 2;
+            halfWidth = (right - left) / 2;
+            halfLength = (bottom - top) / 2;
+        }
+        
+        public int x {
+            get { return centreX; }
+        }
+        
+        public int y {
+            get { return centreY; }
+        }
+        
+        public int Width {
+            get { return halfWidth; }
+        }
+        
+        public int length {
+            get { return halfLength; }
+        }
+    }
+}
