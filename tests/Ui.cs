@@ -38,6 +38,20 @@ namespace Tests
 			return true;
 		}
 
+		/// <summary>
+		/// A private field of a form, as its handlers see it.
+		/// </summary>
+		public static T Field<T>(object owner, string name)
+		{
+			for (Type type = owner.GetType(); type != null; type = type.BaseType)
+			{
+				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+				if (field != null)
+					return (T)field.GetValue(owner);
+			}
+			throw new MissingFieldException(name);
+		}
+
 		static int nextPort = 41000 + Environment.TickCount % 5000;
 
 		public static int Port()
