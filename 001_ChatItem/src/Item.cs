@@ -34,6 +34,21 @@ namespace ChatItem
 
       }
 
+      public void StartItem(SharedDictionary sd, string path, bool master)
+      {
+         this.sd = sd;
+         this.key = path;
+         this.master = master;
+         // The item's own entry holds its name.
+         tile.Name = (String)sd[key];
+         UpdateText((String)sd[key + "/text"]);
+         changeSub = sd.Subscribe(key + "/text");
+         changeSub.Notified += new SubscriptionEvents_NotifiedEventHandler(changeSub_Notified);
+
+         // Hooked after the first fill, so it writes nothing back to the dictionary.
+         transEntry.TextChanged += new EventHandler(transEntry_TextChanged);
+      }
+
       public void SeparateItem()
       {
          Form separateForm = new Form();

@@ -48,6 +48,21 @@ namespace PresenceItem
             huge.Controls.Add(hugePic);
         }
 
+        public void StartItem(SharedDictionary sd, string path, bool master)
+        {
+            this.sd = sd;
+            this.path = path;
+            imageSub = sd.Subscribe(path + "/snapshot");
+            imageSub.Notified += new SubscriptionEvents_NotifiedEventHandler(imageSub_Notified);
+            // Only the instance that added the item captures.
+            if (master)
+            {
+                camera = new Camera();
+                camera.Captured += new CameraEvents_CapturedEventHandler(camera_Captured);
+                camera.FrameRate = 15;
+            }
+        }
+
         private void camera_Captured(IPhoto frame)
         {
             JPEG compressor = new JPEGClass();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Windows.Forms;
 
 using Collabrary;
@@ -12,6 +13,59 @@ namespace CommunityBar
 	{
 		public event NewGroupEventHandler newGroup;
 		public event GroupRemovedEventHandler removeGroup;
+
+		/// <summary>
+		/// Logs the person in as "/people/email": the display name, the status "Online", and a
+		/// subscription to the groups' member links.
+		/// </summary>
+		public Owner(SharedDictionary sd, string email, string displayName) : base(sd, "/people/" + email)
+		{
+			sd[key] = displayName;
+			sd[key + "/status"] = "Online";
+			groupChangeSub = sd.Subscribe("/groups/*/member*");
+			groupChangeSub.Notified += new SubscriptionEvents_NotifiedEventHandler(groupChangeSub_Notified);
+		}
+
+		/// <summary>
+		/// Every group of the community.
+		/// </summary>
+		public ArrayList AllGroups
+		{
+			get
+			{
+				ArrayList groups = new ArrayList();
+				foreach (SDItem item in Group.Find(sd, "/groups/", null))
+					groups.Add(new Group(sd, this, item.Key));
+				return groups;
+			}
+		}
+
+		/// <summary>
+		/// Every person of the community.
+		/// </summary>
+		public ArrayList People
+		{
+			get
+			{
+				ArrayList people = new ArrayList();
+				foreach (SDItem item in Group.Find(sd, "/people/", null))
+					people.Add(new Person(sd, item.Key));
+				return people;
+			}
+		}
+
+		/// <summary>
+		/// Deletes the items in the group that this owner made.
+		/// </summary>
+		public void RemoveItemsInGroup(Group group)
+		{
+			foreach (SDItem link in Group.Find(sd, group.Key + "/item", null))
+			{
+				Struct details = (Struct) sd[(string) link.Value + "/details"];
+				if (details != null && (string) details["owner"] == key)
+					ItemStub.Delete(sd, group.Key, (string) link.Value);
+			}
+		}
 
 		public void CreateGroup(string groupName)
 		{
@@ -52,7 +106,7 @@ namespace CommunityBar
 				int index = Key.LastIndexOf("/");
 				string groupKey = Key.Substring(0, index);
 				Group g = new Group(sd, this, groupKey);
-				if (reason.Equals(SubscriptionNotifyStyle.SubscribedAdd))
+				if (reason.Equals(SubscriptionNotifyStyle.snsPut))
 				{
 					// The local list is updated before the event fires, so handlers see the new
 					// membership.
@@ -61,7 +115,7 @@ namespace CommunityBar
 					if (this.newGroup != null)
 						newGroup(this, args);
 				}
-				else if (reason.Equals(SubscriptionNotifyStyle.SubscribedDelete))
+				else if (reason.Equals(SubscriptionNotifyStyle.snsDelete))
 				{
 					this.RemoveGroup(g);
 					GroupEventArgs args = new GroupEventArgs(g);

@@ -38,6 +38,19 @@ namespace CommunityBar
         public BarToolTip TransientHost { get { return transientHost; } }
         #endregion
 
+        public CommunityBar(IntroForm intro)
+        {
+            //
+            // Required for Windows Form Designer support
+            //
+            InitializeComponent();
+            this.intro = intro;
+            sd = new SharedDictionary();
+            sd.Opened += new SharedDictionaryEvents_OpenedEventHandler(sd_Opened);
+            sd.Closed += new SharedDictionaryEvents_ClosedEventHandler(sd_Closed);
+            transientHost = new BarToolTip(this);
+        }
+
         /// <summary>
         /// Clean up any resources being used.
         /// </summary>
@@ -154,8 +167,8 @@ namespace CommunityBar
         private void CommunityBar_Closing(object sender, 
             System.ComponentModel.CancelEventArgs e)
         {
-            // Logging out and closing are skipped unless the dictionary reports Connected.
-            if(sd.Status == ConnectionStatus.Connected)
+            // Logging out and closing are skipped unless the dictionary reports Opened.
+            if(sd.Status == ConnectionStatus.Opened)
             {
                 owner.LogOut();
                 sd.Close();

@@ -72,12 +72,23 @@ namespace CommunityBar
             this.owner.removeGroup += new 
                 GroupRemovedEventHandler(owner_removeGroup);
             TimerCallback callback = new TimerCallback(ChangeFocus);
-            // Fires first after 500 ms and then every 500 ms, calling ChangeFocus on a thread-pool
-            // thread.
+            // Fires first after 500 ms and then every 500 ms, calling ChangeFocus, which moves
+            // itself onto the view's thread.
             timer = new System.Threading.Timer(callback, null, 500, 500);
         }
 
         public int Freespace { get { return freespace; } }
+
+        /// <summary>
+        /// Grants at most the free space and takes it off.
+        /// </summary>
+        /// <returns>The space granted.</returns>
+        public int RequestSpace(GroupView view, int requested)
+        {
+            int granted = Math.Min(requested, freespace);
+            freespace -= granted;
+            return granted;
+        }
         public BarToolTip TransientView { get { return bar.TransientHost; } }
 
         /// <summary>
@@ -231,6 +242,14 @@ namespace CommunityBar
         /// </summary>
         public void ChangeFocus(System.Object state)
         {
+            // The timer calls from a pool thread; the views are changed on their own thread.
+            if (!IsHandleCreated)
+                return;
+            if (InvokeRequired)
+            {
+                BeginInvoke(new TimerCallback(ChangeFocus), new object[] { state });
+                return;
+            }
             this.SuspendLayout();
             // Only the first group with the mouse inside is told to change focus.
             foreach (GroupView view in groupViews.Values)

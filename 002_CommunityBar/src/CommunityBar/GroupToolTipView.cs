@@ -71,6 +71,8 @@ namespace CommunityBar
 			this.titleLbl.Size = new System.Drawing.Size(150, 16);
 			this.titleLbl.TabIndex = 0;
 			this.titleLbl.Text = "label1";
+			this.titleLbl.MouseEnter += new System.EventHandler(this.titleLbl_MouseEnter);
+			this.titleLbl.MouseLeave += new System.EventHandler(this.titleLbl_MouseLeave);
 			// 
 			// itemPanel
 			// 

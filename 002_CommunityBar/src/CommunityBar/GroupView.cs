@@ -341,6 +341,14 @@ namespace CommunityBar
         /// </summary>
         /// <param name="released">the amount of space
         /// released</param>
+        public int RequestSpace(int requested)
+        {
+            // The group grows by what the community view grants.
+            int granted = communityView.RequestSpace(this, requested);
+            Height += granted;
+            return granted;
+        }
+
         public void ReleaseSpace(int released)
         {
             // Height and maxHeight shrink first. The community view may then hand the space back

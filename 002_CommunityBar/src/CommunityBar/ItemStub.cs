@@ -71,6 +71,21 @@ namespace CommunityBar
 			get { return key; }
 		}
 
+		/// <summary>
+		/// Removes the item and its link in the group.
+		/// </summary>
+		public void Delete()
+		{
+			Delete(sd, group.Key, key);
+		}
+
+		public static void Delete(SharedDictionary sd, string groupKey, string key)
+		{
+			foreach (SDItem link in Group.Find(sd, groupKey + "/item", key))
+				sd[link.Key] = null;
+			sd[key] = null;
+		}
+
 		public Control GetTile(System.Drawing.Size size)
 		{
 			return item.GetTile(size);

@@ -40,6 +40,9 @@ namespace CommunityBar
             Height = view.Height;
             Width = view.Width;
             view.Location = new Point(0, 0);
+            view.MouseEnter += new EventHandler(view_MouseEnter);
+            view.MouseLeave += new EventHandler(view_MouseLeave);
+            view.DoubleClick += new EventHandler(view_DoubleClick);
             Controls.Add(view);
         }
 

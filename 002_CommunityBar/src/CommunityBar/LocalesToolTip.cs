@@ -27,6 +27,18 @@ namespace CommunityBar
 		/// </summary>
 		private System.ComponentModel.Container components;
 
+		public LocalesToolTip(BarToolTip tool, CommunityView community, SharedDictionary sd)
+		{
+			// This call is required by the Windows.Forms Designer.
+			InitializeComponent();
+			this.tool = tool;
+			this.community = community;
+			this.sd = sd;
+			groupChange = sd.Subscribe("/groups/*");
+			groupChange.Notified += new SubscriptionEvents_NotifiedEventHandler(groupChange_Notified);
+			RefreshView();
+		}
+
 		/// <summary> 
 		/// Clean up any resources being used.
 		/// </summary>
@@ -63,6 +75,8 @@ namespace CommunityBar
             this.membershipList.TabIndex = 0;
             this.membershipList.SelectedIndexChanged += new System.EventHandler(this.membershipList_SelectedIndexChanged);
             this.membershipList.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.membershipList_ItemCheck);
+            this.membershipList.MouseEnter += new System.EventHandler(this.membershipList_MouseEnter);
+            this.membershipList.MouseLeave += new System.EventHandler(this.membershipList_MouseLeave);
             // 
             // newGrpEntry
             // 
@@ -130,7 +144,7 @@ namespace CommunityBar
         {
             // Only groups being created or deleted rebuild the list; other notifications are
             // ignored.
-            if(reason == SubscriptionNotifyStyle.Create || reason == SubscriptionNotifyStyle.Delete)
+            if(reason == SubscriptionNotifyStyle.snsPut || reason == SubscriptionNotifyStyle.snsDelete)
                 RefreshView();             
         }
 

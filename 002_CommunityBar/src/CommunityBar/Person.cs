@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Windows.Forms;
 using Collabrary;
 
@@ -43,6 +44,26 @@ namespace CommunityBar
 			// Links the group under this person's "/group#" entry, as items are linked to groups.
 			string groupKey = key + "/group#";
 			sd[groupKey] = group.Key;
+		}
+
+		public void RemoveGroup(Group group)
+		{
+			foreach (SDItem link in Group.Find(sd, key + "/group", group.Key))
+				sd[link.Key] = null;
+		}
+
+		/// <summary>
+		/// The groups that this person's "/group" links name.
+		/// </summary>
+		public ArrayList MyGroups
+		{
+			get
+			{
+				ArrayList groups = new ArrayList();
+				foreach (SDItem link in Group.Find(sd, key + "/group", null))
+					groups.Add(new Group(sd, this, (string) link.Value));
+				return groups;
+			}
 		}
 		
 	}

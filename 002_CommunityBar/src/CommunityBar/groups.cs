@@ -44,6 +44,17 @@ namespace CommunityBar
         #endregion
 
         #region creation
+        /// <summary>
+        /// The group at key; its items load only through LoadExistingItems.
+        /// </summary>
+        public Group(SharedDictionary sd, Person owner, string key)
+        {
+            this.sd = sd;
+            this.owner = owner;
+            this.key = key;
+            this.items = new ArrayList();
+        }
+
         public static void CreateGroup(SharedDictionary sd,
             Person owner, string groupName)
         {
@@ -109,6 +120,42 @@ namespace CommunityBar
             sd[Key + "/member#"] = person.Key;
         }
 
+        public bool ContainsMember(Person person)
+        {
+            return Find(sd, Key + "/member", person.Key).Count > 0;
+        }
+
+        public void RemoveMember(Person person)
+        {
+            foreach (SDItem link in Find(sd, Key + "/member", person.Key))
+                sd[link.Key] = null;
+        }
+
+        /// <summary>
+        /// The entries right below prefix (no "/" after it), only those holding value unless it
+        /// is null.
+        /// </summary>
+        public static ArrayList Find(SharedDictionary sd, string prefix, string value)
+        {
+            ArrayList found = new ArrayList();
+            foreach (SDItem item in sd)
+                if (item.Key.StartsWith(prefix) && item.Key.IndexOf('/', prefix.Length) < 0
+                    && (value == null || value.Equals(item.Value)))
+                    found.Add(item);
+            return found;
+        }
+
+        /// <summary>
+        /// Adds the items linked now, then follows the links.
+        /// </summary>
+        public void LoadExistingItems()
+        {
+            foreach (SDItem link in Find(sd, key + "/item", null))
+                itemChange_Notified(link.Key, null, link.Value, SubscriptionNotifyStyle.snsPut, null);
+            itemChange = sd.Subscribe(key + "/item*");
+            itemChange.Notified += new SubscriptionEvents_NotifiedEventHandler(itemChange_Notified);
+        }
+
         #region infrastructure for event delegation
 
         public void AddItem(ItemStub item)
@@ -133,9 +180,9 @@ namespace CommunityBar
             string instance, object val, SubscriptionNotifyStyle reason,
             object prev)
         {
-            // On ValueSet, val is the new item's key. A stub is built and added to Items before
+            // On snsPut, val is the new item's key. A stub is built and added to Items before
             // listeners are told.
-            if(reason == SubscriptionNotifyStyle.ValueSet)
+            if(reason == SubscriptionNotifyStyle.snsPut)
             {
                 ItemStub item = new ItemStub(sd, this, owner, (string) val);
                 AddItem(item);
@@ -143,9 +190,9 @@ namespace CommunityBar
                     new ItemChangeEventArgs(item);
                 OnAddItemChange(itemChangeEventArgs);
             }
-            else if (reason == SubscriptionNotifyStyle.TreePruned)
+            else if (reason == SubscriptionNotifyStyle.snsDelete)
             {
-                // On TreePruned, the removed item's key is taken from prev.
+                // On snsDelete, the removed item's key is taken from prev.
                 ItemRemoveEventArgs e = new ItemRemoveEventArgs((string) prev);
                 OnDeleteItemChange(e);
             }

@@ -59,6 +59,18 @@ namespace MeldaRel.AppBars
 		WVR_REDRAW = WVR_HREDRAW | WVR_VREDRAW
 	};
 
+	/// <summary>
+	/// Named by the SHAppBarMessage and SetWindowPos signatures; nothing here passes a member.
+	/// </summary>
+	internal enum AppBarMessage
+	{
+	}
+
+	[Flags]
+	internal enum SetWindowPosFlag
+	{
+	}
+
 	internal enum AppBarStates
 	{
 		ABS_ALWAYSONTOP  = 0x0002

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using MeldaRel.Utilities;
 
 
 namespace MeldaRel.AppBars
@@ -35,8 +34,9 @@ namespace MeldaRel.AppBars
 
 
 
-    public ToolTip()
+    public ToolTip(AppBar appBar)
     {
+      this.appBar = appBar;
       //
       // Required for Windows Form Designer support
       //
@@ -80,6 +80,44 @@ namespace MeldaRel.AppBars
 
 
 
+
+    /// <summary>
+    /// Places the window beside the bar, at the pointer's height and inside the working area,
+    /// with room for the adornments around content of the given size.
+    /// </summary>
+    protected void Place(Size contentSize, Point pointer)
+    {
+      workingArea = Screen.PrimaryScreen.WorkingArea;
+      nonClientSizeExtra = new Size(8, 8);
+      targetSize = contentSize + nonClientSizeExtra;
+      int y = Math.Max(workingArea.Top, Math.Min(pointer.Y - targetSize.Height / 2, workingArea.Bottom - targetSize.Height));
+      int x = Math.Max(workingArea.Left, Math.Min(pointer.X - targetSize.Width / 2, workingArea.Right - targetSize.Width));
+      switch (appBar.Edge)
+      {
+        case DockStyle.Top:
+          targetLocation = new Point(x, appBar.Bottom);
+          break;
+        case DockStyle.Bottom:
+          targetLocation = new Point(x, appBar.Top - targetSize.Height);
+          break;
+        case DockStyle.Right:
+          targetLocation = new Point(appBar.Left - targetSize.Width, y);
+          break;
+        default:
+          targetLocation = new Point(appBar.Right, y);
+          break;
+      }
+      currentSize = targetSize;
+      currentLocation = targetLocation;
+      Bounds = new Rectangle(currentLocation, currentSize);
+      Invalidate();
+    }
+
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      base.OnPaint(e);
+      OnPaintAdornments(e);
+    }
 
     private void OnPaintAdornments(PaintEventArgs e)
     {
