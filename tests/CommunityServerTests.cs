@@ -13,30 +13,30 @@ namespace Tests
 			CommunityServer.CommunityServer form = new CommunityServer.CommunityServer();
 			form.Show();
 			TreeView tree = Ui.Field<TreeView>(form, "groupTree");
-			Assert.True(Ui.Wait(() => tree.Enabled));
+			Ui.Wait(() => tree.Enabled);
 			Assert.Equal("Serving tcp://*:23", Ui.Field<Label>(form, "statusLabel").Text);
 
 			SharedDictionary client = new SharedDictionary();
 			client.Open("tcp://localhost:23");
-			Assert.True(Ui.Wait(() => client.Status == ConnectionStatus.Opened));
+			Ui.Wait(() => client.Status == ConnectionStatus.Opened);
 			client["/people/a"] = "Ann";
 			client["/people/a/status"] = "Online";
 			client["/groups/g"] = "G";
 			client["/groups/g/member#"] = "/people/a";
 			client["/groups/h"] = "H";
 			client["/groups/h/member#"] = "/people/a";
-			Assert.True(Ui.Wait(() => tree.Nodes.Count == 2 && tree.Nodes[1].Nodes.Count == 1));
+			Ui.Wait(() => tree.Nodes.Count == 2 && tree.Nodes[1].Nodes.Count == 1);
 			Assert.Equal("G", tree.Nodes[0].Text);
 			Assert.Equal("Ann (Online)", tree.Nodes[0].Nodes[0].Text);
 
 			client["/people/a/status"] = "Offline";
-			Assert.True(Ui.Wait(() => tree.Nodes[0].Nodes[0].Text == "Ann (Offline)" && tree.Nodes[1].Nodes[0].Text == "Ann (Offline)"));
+			Ui.Wait(() => tree.Nodes[0].Nodes[0].Text == "Ann (Offline)" && tree.Nodes[1].Nodes[0].Text == "Ann (Offline)");
 			foreach (SDItem item in client)
 				if (item.Key.StartsWith("/groups/g/member"))
 					client[item.Key] = null;
-			Assert.True(Ui.Wait(() => tree.Nodes[0].Nodes.Count == 0));
+			Ui.Wait(() => tree.Nodes[0].Nodes.Count == 0);
 			client["/groups/h"] = null;
-			Assert.True(Ui.Wait(() => tree.Nodes.Count == 1));
+			Ui.Wait(() => tree.Nodes.Count == 1);
 
 			form.Close();
 			string backup = File.ReadAllText("./backup.dat");

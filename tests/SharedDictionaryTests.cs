@@ -15,7 +15,7 @@ namespace Tests
 			bool opened = false;
 			sd.Opened += delegate { opened = true; };
 			sd.Open(url);
-			Assert.True(Ui.Wait(() => opened));
+			Ui.Wait(() => opened);
 			return sd;
 		}
 
@@ -48,10 +48,10 @@ namespace Tests
 			ArrayList notes = Record(sub);
 			sds[1]["/people/a"] = "Ann";
 			sds[1]["/people/a"] = "Anna";
-			Assert.True(Ui.Wait(() => notes.Count == 2));
+			Ui.Wait(() => notes.Count == 2);
 			Assert.Equal("/people/a|" + sds[1].Me + "|Ann|snsPut|", notes[0]);
 			Assert.Equal("/people/a|" + sds[1].Me + "|Anna|snsUpdate|Ann", notes[1]);
-			Assert.True(Ui.Wait(() => "Anna".Equals(sds[0]["/people/a"])));
+			Ui.Wait(() => "Anna".Equals(sds[0]["/people/a"]));
 		});
 
 		[Fact]
@@ -64,7 +64,7 @@ namespace Tests
 				sds[2]["/groups/g/member#"] = "two";
 			}
 			foreach (SharedDictionary sd in sds)
-				Assert.True(Ui.Wait(() => { int n = 0; foreach (SDItem item in sd) n++; return n == 10; }));
+				Ui.Wait(() => { int n = 0; foreach (SDItem item in sd) n++; return n == 10; });
 		});
 
 		[Fact]
@@ -74,13 +74,13 @@ namespace Tests
 			sds[0]["/groups/g"] = "G";
 			sds[0]["/groups/g/member1"] = "/people/a";
 			sds[0]["/groups/gx"] = "other";
-			Assert.True(Ui.Wait(() => sds[1].Contains("/groups/gx")));
+			Ui.Wait(() => sds[1].Contains("/groups/gx"));
 			Subscription sub = sds[1].Subscribe("/groups/*");
 			Subscription below = sds[1].Subscribe("/groups/*/*");
 			ArrayList notes = Record(sub);
 			ArrayList belowNotes = Record(below);
 			sds[0]["/groups/g"] = null;
-			Assert.True(Ui.Wait(() => notes.Count == 1 && belowNotes.Count == 1));
+			Ui.Wait(() => notes.Count == 1 && belowNotes.Count == 1);
 			Assert.Equal("/groups/g|" + sds[0].Me + "||snsDelete|G", notes[0]);
 			Assert.Equal("/groups/g/member1|" + sds[0].Me + "||snsDelete|/people/a", belowNotes[0]);
 			Assert.False(sds[1].Contains("/groups/g/member1"));
@@ -113,7 +113,7 @@ namespace Tests
 				notes[i] = Record(subs[i] = sds[i].Subscribe("/x/video"));
 			sds[1].Signal("/x/video", "frame", -1, 1F, null);
 			foreach (ArrayList n in notes)
-				Assert.True(Ui.Wait(() => n.Count == 1));
+				Ui.Wait(() => n.Count == 1);
 			Assert.Equal("/x/video|" + sds[1].Me + "|frame|snsUpdate|", notes[0][0]);
 			foreach (SharedDictionary sd in sds)
 				Assert.False(sd.Contains("/x/video"));
@@ -129,14 +129,14 @@ namespace Tests
 			sds[1].Entered += delegate(string instance) { entered.Add(instance); };
 			sds[0].Exited += delegate(string instance) { exited.Add(instance); };
 			SharedDictionary late = Join("tcp://localhost:" + port);
-			Assert.True(Ui.Wait(() => entered.Count == 2));
+			Ui.Wait(() => entered.Count == 2);
 			Assert.Equal(new object[] { late.Me, late.Me }, entered.ToArray());
 			ArrayList ids = new ArrayList();
 			foreach (SDItem item in late.Instances)
 				ids.Add(item.Value);
 			Assert.Equal(new object[] { late.Me, sds[1].Me }, ids.ToArray());
 			late.Close();
-			Assert.True(Ui.Wait(() => exited.Count == 1));
+			Ui.Wait(() => exited.Count == 1);
 			Assert.Equal(late.Me, exited[0]);
 			Assert.Equal(2, sds[0].Instances.Count);
 		});
@@ -155,10 +155,10 @@ namespace Tests
 				retries = 5;
 			};
 			client.Open("tcp://localhost:" + port);
-			Assert.True(Ui.Wait(() => closes.Count == 1));
+			Ui.Wait(() => closes.Count == 1);
 			Assert.False((bool)closes[0]);
 			new SharedDictionary().Open("tcp://*:" + port);
-			Assert.True(Ui.Wait(() => opened));
+			Ui.Wait(() => opened);
 		});
 	}
 }

@@ -2,40 +2,56 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	/// <summary>
-	/// Runs a test body on a thread of its own with no context, as a program's main thread starts,
-	/// and waits while pumping its messages.
+	/// Runs each test body on one thread of its own, as a program's main thread, and waits while
+	/// pumping its messages. One thread serves all: Mono posts to the first thread with a form.
 	/// </summary>
 	public static class Ui
 	{
+		static Thread thread;
+		static ThreadStart next;
+		static Exception failure;
+		static AutoResetEvent ready = new AutoResetEvent(false), done = new AutoResetEvent(false);
+
 		public static void Run(ThreadStart body)
 		{
-			Exception failure = null;
-			Thread thread = new Thread(delegate()
+			if (thread == null)
 			{
-				try { body(); }
-				catch (Exception e) { failure = e; }
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			thread.Join();
+				thread = new Thread(delegate()
+				{
+					while (ready.WaitOne())
+					{
+						try { next(); }
+						catch (Exception e) { failure = e; }
+						done.Set();
+					}
+				});
+				thread.IsBackground = true;
+				thread.SetApartmentState(ApartmentState.STA);
+				thread.Start();
+			}
+			next = body;
+			failure = null;
+			ready.Set();
+			done.WaitOne();
 			if (failure != null)
 				throw new Exception(failure.Message, failure);
 		}
 
-		public static bool Wait(Func<bool> condition, int milliseconds = 10000)
+		public static void Wait(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
 		{
-			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			DateTime end = DateTime.Now.AddSeconds(10);
 			while (!condition())
 			{
 				if (DateTime.Now > end)
-					return false;
+					throw new TimeoutException("The wait at line " + line + " timed out.");
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}
-			return true;
 		}
 
 		/// <summary>
@@ -50,6 +66,20 @@ namespace Tests
 					return (T)field.GetValue(owner);
 			}
 			throw new MissingFieldException(name);
+		}
+
+		/// <summary>
+		/// Calls a private handler, as its event would.
+		/// </summary>
+		public static object Call(object owner, string name, params object[] args)
+		{
+			for (Type type = owner.GetType(); type != null; type = type.BaseType)
+			{
+				System.Reflection.MethodInfo method = type.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+				if (method != null)
+					return method.Invoke(owner, args);
+			}
+			throw new MissingMethodException(name);
 		}
 
 		static int nextPort = 41000 + Environment.TickCount % 5000;

@@ -343,9 +343,12 @@ namespace CommunityBar
         /// released</param>
         public int RequestSpace(int requested)
         {
-            // The group grows by what the community view grants.
+            // The group grows by what the community view grants; the grant is the requester's, so
+            // the item panel hands none of it to the other items.
             int granted = communityView.RequestSpace(this, requested);
+            itemPanel.Resize -= new EventHandler(itemPanel_Resize);
             Height += granted;
+            itemPanel.Resize += new EventHandler(itemPanel_Resize);
             return granted;
         }
 
