@@ -13,13 +13,6 @@ namespace Tests
 {
 	public class CommunityBarTests
 	{
-		static CommunityBarTests()
-		{
-			// The bar reads its items from items/ under the folder it starts in.
-			string tests = AppDomain.CurrentDomain.BaseDirectory;
-			Directory.SetCurrentDirectory(Path.Combine(tests, "../../../../002_CommunityBar/bin", new DirectoryInfo(tests).Parent.Name));
-		}
-
 		static RegistryKey Settings()
 		{
 			string root = (string) typeof(IntroForm).GetField("registryRoot", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

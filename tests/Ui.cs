@@ -12,6 +12,13 @@ namespace Tests
 	/// </summary>
 	public static class Ui
 	{
+		static Ui()
+		{
+			// The bar reads its items from items/ under the folder it starts in.
+			string tests = AppDomain.CurrentDomain.BaseDirectory;
+			System.IO.Directory.SetCurrentDirectory(System.IO.Path.Combine(tests, "../../../../002_CommunityBar/bin", new System.IO.DirectoryInfo(tests).Parent.Name));
+		}
+
 		static Thread thread;
 		static ThreadStart next;
 		static Exception failure;
