@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using Collabrary;
 using Xunit;
@@ -52,6 +53,7 @@ namespace Tests
 			Assert.Equal("/people/a|" + sds[1].Me + "|Ann|snsPut|", notes[0]);
 			Assert.Equal("/people/a|" + sds[1].Me + "|Anna|snsUpdate|Ann", notes[1]);
 			Ui.Wait(() => "Anna".Equals(sds[0]["/people/a"]));
+			GC.KeepAlive(sub);
 		});
 
 		[Fact]
@@ -85,6 +87,8 @@ namespace Tests
 			Assert.Equal("/groups/g/member1|" + sds[0].Me + "||snsDelete|/people/a", belowNotes[0]);
 			Assert.False(sds[1].Contains("/groups/g/member1"));
 			Assert.True(sds[1].Contains("/groups/gx"));
+			GC.KeepAlive(sub);
+			GC.KeepAlive(below);
 		});
 
 		[Fact]
@@ -117,6 +121,7 @@ namespace Tests
 			Assert.Equal("/x/video|" + sds[1].Me + "|frame|snsUpdate|", notes[0][0]);
 			foreach (SharedDictionary sd in sds)
 				Assert.False(sd.Contains("/x/video"));
+			GC.KeepAlive(subs);
 		});
 
 		[Fact]

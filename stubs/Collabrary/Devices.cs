@@ -10,7 +10,7 @@ namespace Collabrary {
     
     /// <summary>
     /// Raises its callback every period on the thread that created it, when that thread has a
-    /// context, else on a timer thread.
+    /// context, else on a timer thread; a tick that comes while the last still waits is dropped.
     /// </summary>
     internal class Clock {
         
@@ -18,13 +18,19 @@ namespace Collabrary {
         
         private Timer timer;
         
+        private int waiting;
+        
         public void Start(int period, SendOrPostCallback tick) {
             Stop();
             timer = new Timer(delegate {
+                if (Interlocked.Exchange(ref waiting, 1) == 1)
+                    return;
                 if (context != null)
-                    context.Post(tick, null);
-                else
+                    context.Post(delegate { waiting = 0; tick(null); }, null);
+                else {
+                    waiting = 0;
                     tick(null);
+                }
             }, null, period, period);
         }
         
@@ -77,7 +83,7 @@ namespace Collabrary {
         }
         
         /// <summary>
-        /// A grey scene with a skin-coloured block that moves across it.
+        /// A grey scene with a skin-coloured block, a face, that sways in the middle.
         /// </summary>
         private void Capture(object state) {
             if (frameRate == 0 || Captured == null)
@@ -85,8 +91,8 @@ namespace Collabrary {
             Photo frame = new PhotoClass();
             frame.BackgroundColor = 0x00808080;
             frame.Resize(Width, Height, false);
-            int x = 40 + (frameCount++ * 4) % 200;
-            frame.Rectangle(x, 80, x + 60, 160, 0x0060A0E0, 1, 0, 0, 0x0060A0E0);
+            int x = 90 + (frameCount++ * 2) % 50;
+            frame.Rectangle(x, 65, x + 100, 175, 0x0060A0E0, 1, 0, 0, 0x0060A0E0);
             Captured(frame);
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for the native Collabrary library's face tracker: it follows the colour it learned.
 namespace Collabrary {
     using System;
+    using System.Collections;
     
     
     public class ColourFaceTracker : FaceTracker {
@@ -16,17 +17,22 @@ namespace Collabrary {
         private int halfLength;
         
         /// <summary>
-        /// Learns the mean colour inside the box.
+        /// Learns the commonest colour inside the box.
         /// </summary>
         public void Init(IPhoto p, int left, int lop, int right, int bottom) {
             PhotoClass photo = (PhotoClass)p;
-            long[] sums = new long[3];
+            Hashtable counts = new Hashtable();
+            int most = 0;
             for (int y = lop; y < bottom; y++)
-                for (int x = left; x < right; x++)
-                    for (int c = 0; c < 3; c++)
-                        sums[c] += (photo.Pixel(x, y) >> (8 * c)) & 0xFF;
-            long count = Math.Max(1, (right - left) * (bottom - lop));
-            colour = (int)(sums[2] / count << 16 | sums[1] / count << 8 | sums[0] / count);
+                for (int x = left; x < right; x++) {
+                    int pixel = photo.Pixel(x, y);
+                    int count = counts.ContainsKey(pixel) ? (int)counts[pixel] + 1 : 1;
+                    counts[pixel] = count;
+                    if (count > most) {
+                        most = count;
+                        colour = pixel;
+                    }
+                }
         }
         
         /// <summary>
