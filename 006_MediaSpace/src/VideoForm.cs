@@ -37,6 +37,32 @@ namespace MediaSpace
       base.Dispose( disposing );
     }
 
+    /// <summary>
+    /// The window of one instance: its video and name, and for other instances its audio, which
+    /// stays quenched until the window is active.
+    /// </summary>
+    public VideoForm(MainForm mainForm, SharedDictionary sd, string instanceId)
+    {
+      // Required for Windows Form Designer support
+      InitializeComponent();
+      MdiParent = mainForm;
+      InstanceId = instanceId;
+      jpeg = new JPEGClass();
+      videoSubscription = sd.Subscribe(instanceId + "/video");
+      videoSubscription.Notified += new SubscriptionEvents_NotifiedEventHandler(videoSubscription_Notified);
+      nameSubscription = sd.Subscribe(instanceId + "/name");
+      nameSubscription.Notified += new SubscriptionEvents_NotifiedEventHandler(nameSubscription_Notified);
+      nameSubscription_Notified(instanceId + "/name", null, sd[instanceId + "/name"], SubscriptionNotifyStyle.snsPut, null);
+      if (instanceId != sd.Me)
+      {
+        spkr = new Speaker();
+        audioSubscription = sd.Subscribe(instanceId + "/audio");
+        audioSubscription.Notified += new SubscriptionEvents_NotifiedEventHandler(audioSubscription_Notified);
+        audioSubscription.Quench = true;
+      }
+      Show();
+    }
+
     #region Windows Form Designer generated code
     /// <summary>
     /// Required method for Designer support - do not modify
@@ -87,6 +113,11 @@ namespace MediaSpace
     {
       // Falls back to "Remote Video" when the name is null.
       Text = null != val ? val as string : "Remote Video";
+    }
+
+    private void audioSubscription_Notified(string Key, string instance, object val, SubscriptionNotifyStyle reason, object prev)
+    {
+      spkr.Play(val as IWaveform);
     }
 
     private void VideoForm_Activated(object sender, System.EventArgs e)
