@@ -139,7 +139,7 @@ namespace CommunityBar
             this.titleLbl.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.titleLbl.ContextMenu = this.groupMenu;
             this.titleLbl.Dock = System.Windows.Forms.DockStyle.Top;
-            this.titleLbl.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.titleLbl.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.titleLbl.Location = new System.Drawing.Point(0, 0);
             this.titleLbl.Name = "titleLbl";
             this.titleLbl.Size = new System.Drawing.Size(150, 16);
