@@ -30,6 +30,8 @@ namespace Tests
 			{
 				thread = new Thread(delegate()
 				{
+					// Dictionaries raise their events here, as on a program's form thread.
+					SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 					while (ready.WaitOne())
 					{
 						try { next(); }
