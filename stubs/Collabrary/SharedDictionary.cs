@@ -459,11 +459,7 @@ namespace Collabrary {
                 if (Entered != null)
                     Entered(link.Id);
             });
-            for (Message message = link.Receive(); message != null; message = link.Receive()) {
-                Message received = message;
-                Dispatch(delegate { Handle(link, received); });
-            }
-            link.Close();
+            Receive(link);
             Dispatch(delegate {
                 lock (this) {
                     if (!links.Contains(link))
@@ -507,11 +503,7 @@ namespace Collabrary {
                 if (Opened != null)
                     Opened(url, false);
             });
-            for (Message message = link.Receive(); message != null; message = link.Receive()) {
-                Message received = message;
-                Dispatch(delegate { Handle(link, received); });
-            }
-            link.Close();
+            Receive(link);
             Dispatch(delegate {
                 lock (this) {
                     if (!links.Contains(link))
@@ -521,6 +513,17 @@ namespace Collabrary {
                 }
                 Fail("The connection to the server was lost.");
             });
+        }
+        
+        /// <summary>
+        /// Hands each message from the link on until the other side closes.
+        /// </summary>
+        private void Receive(Link link) {
+            for (Message message = link.Receive(); message != null; message = link.Receive()) {
+                Message received = message;
+                Dispatch(delegate { Handle(link, received); });
+            }
+            link.Close();
         }
         
         /// <summary>

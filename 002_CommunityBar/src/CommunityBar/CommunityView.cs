@@ -89,6 +89,7 @@ namespace CommunityBar
             freespace -= granted;
             return granted;
         }
+
         public BarToolTip TransientView { get { return bar.TransientHost; } }
 
         /// <summary>
