@@ -137,6 +137,36 @@ namespace Tests
 		});
 
 		[Fact]
+		public void LosingTheServerAsksTroubleshootThenForAnotherUrl() => Ui.Run(delegate
+		{
+			int port = Ui.Port(), other = Ui.Port();
+			SharedDictionary lost = new SharedDictionary(), next = new SharedDictionary();
+			lost.Open("tcp://*:" + port);
+			next.Open("tcp://*:" + other);
+			Ui.Wait(() => lost.Status == ConnectionStatus.Opened && next.Status == ConnectionStatus.Opened);
+			MainForm client = Start();
+			Connect(client, "tcp://localhost:" + port);
+			StatusBar status = Ui.Field<StatusBar>(client, "statusBar1");
+			Ui.Wait(() => status.Text == "Connected to tcp://localhost:" + port);
+			string asked = null;
+			Answer(delegate(Form troubleshoot)
+			{
+				asked = troubleshoot.Text;
+				Answer(delegate(Form prompt)
+				{
+					prompt.Controls[0].Text = "tcp://localhost:" + other;
+					((Button) prompt.AcceptButton).PerformClick();
+				});
+				troubleshoot.DialogResult = DialogResult.Cancel;
+			});
+			lost.Close();
+			Ui.Wait(() => status.Text == "Connected to tcp://localhost:" + other);
+			Assert.Equal("Media Space", asked);
+			Ui.Call(client, "disconnectMenuItem_Click", null, EventArgs.Empty);
+			Close(client);
+		});
+
+		[Fact]
 		public void EachPrivacyModeChangesWhatIsSent() => Ui.Run(delegate
 		{
 			MainForm form = Start();
