@@ -629,8 +629,8 @@ namespace Collabrary {
                     return;
                 if (retriesLeft > 0) {
                     retriesLeft--;
-                    Thread.Sleep(500);
-                    Open(url);
+                    // The pause before the next try is taken off the thread that raises events.
+                    ThreadPool.QueueUserWorkItem(delegate { Thread.Sleep(500); Open(url); });
                     return;
                 }
                 RaiseClosed(false, details);
