@@ -234,6 +234,18 @@ namespace Tests
 
 			Ui.Call(item, "deleteLbl_Click", item, EventArgs.Empty);
 			Ui.Wait(() => views[0].ItemViews.Count == 0 && views[1].ItemViews.Count == 0);
+
+			// Deleting a Video item at its master stops the camera's snapshots.
+			views[0].Group.CreateItem("Video");
+			Ui.Wait(() => views[0].ItemViews.Count == 1 && views[1].ItemViews.Count == 1);
+			item = (ItemView) new ArrayList(views[0].ItemViews)[0];
+			string key = item.Item.Key;
+			Ui.Wait(() => server.Contains(key + "/snapshot"));
+			Ui.Call(item, "deleteLbl_Click", item, EventArgs.Empty);
+			Ui.Wait(() => views[0].ItemViews.Count == 0 && views[1].ItemViews.Count == 0 && !server.Contains(key));
+			DateTime quiet = DateTime.Now.AddSeconds(1);
+			Ui.Wait(() => DateTime.Now > quiet);
+			Assert.False(server.Contains(key + "/snapshot"));
 			ann.Close();
 			bob.Close();
 		});

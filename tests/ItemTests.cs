@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Collabrary;
@@ -39,11 +40,17 @@ namespace Tests
 			Control tile = chat[1].GetTile(new Size(150, 50));
 			Label name = Ui.Field<Label>(tile, "nameLbl"), text = Ui.Field<Label>(tile, "textLbl");
 			Assert.Equal("Chat", name.Text);
-			chat[0].GetTransientFocus(new Size(150, 150)).Text = "hello";
+			Control entry = chat[0].GetTransientFocus(new Size(150, 150));
+			entry.Text = "hel";
+			entry.Text = "hello";
 			Ui.Wait(() => text.Text == "hello");
 			Assert.Equal(Color.Red, name.BackColor);
 			chat[1].GetTransientFocus(new Size(150, 150));
+			// Two quick changes settle: nothing more arrives, and all hold the last text.
+			DateTime quiet = DateTime.Now.AddSeconds(1);
+			Ui.Wait(() => DateTime.Now > quiet);
 			Assert.Equal(Color.FromArgb(255, 255, 128), name.BackColor);
+			Assert.Equal(new object[] { "hello", "hello", "hello" }, new object[] { entry.Text, sds[0]["/items/i/text"], sds[1]["/items/i/text"] });
 
 			chat[1].SeparateItem();
 			RichTextBox separate = Ui.Field<RichTextBox>(chat[1], "separate");

@@ -291,6 +291,7 @@ namespace Collabrary {
         
         /// <summary>
         /// Null deletes the key and every key below it; a key ending in "#" names a new child.
+        /// Setting the value that the key already holds changes nothing.
         /// </summary>
         public object this[string key] {
             get {
@@ -300,6 +301,8 @@ namespace Collabrary {
             set {
                 ArrayList notes;
                 lock (this) {
+                    if (value != null && value.Equals(entries[key]))
+                        return;
                     if (key.EndsWith("#")) {
                         string parent = key.Substring(0, key.Length - 1);
                         do

@@ -403,6 +403,8 @@ namespace CommunityBar
                     break;
                 }
             }
+            // The item ends with its view.
+            toDelete.Item.Stop();
             // The removed view's height is handed back so the group and then the community can
             // reuse it.
             views.Remove(toDelete);

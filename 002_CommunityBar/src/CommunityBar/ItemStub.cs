@@ -126,6 +126,11 @@ namespace CommunityBar
 		{
 			item.StartItem(sd, Key, master);
 		}
+
+		public void Stop()
+		{
+			item.StopItem();
+		}
 		public Person Owner
 		{
 			get { return owner;}
