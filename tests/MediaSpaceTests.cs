@@ -132,6 +132,11 @@ namespace Tests
 			Ui.Call(client, "disconnectMenuItem_Click", null, EventArgs.Empty);
 			Ui.Wait(() => Windows(client).Count == 1 && Windows(server).Count == 1 && remote.IsDisposed);
 			Assert.Equal("Not Connected", Ui.Field<StatusBar>(client, "statusBar1").Text);
+
+			// Connecting again shows the other instance's window beside the kept own one.
+			Connect(client, "tcp://localhost:" + port);
+			Ui.Wait(() => Windows(client).Count == 2 && Windows(client).ContainsKey(serverSd.Me) && Windows(server).Count == 2);
+			Ui.Call(client, "disconnectMenuItem_Click", null, EventArgs.Empty);
 			Close(client);
 			Close(server);
 		});
@@ -206,6 +211,13 @@ namespace Tests
 			Ui.Field<MenuItem>(form, "useVideoFileMenuItem").PerformClick();
 			Assert.True(Near(Color.Red, sent.Next(10, 10, 2)));
 			Assert.Equal(32, sent.Frame.Width);
+
+			// Blur learned on the file's frames goes on with the camera's larger ones.
+			Ui.Field<MenuItem>(form, "blurMenuItem").PerformClick();
+			sent.Next(0, 0, 2);
+			Ui.Field<MenuItem>(form, "useCameraMenuItem").PerformClick();
+			sent.Next(0, 0, 2);
+			Assert.Equal(320, sent.Frame.Width);
 
 			Ui.Field<MenuItem>(form, "closeVideoFileMenuItem").PerformClick();
 			sent.Next(0, 0, 2);

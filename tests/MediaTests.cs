@@ -79,10 +79,11 @@ namespace Tests
 			Near(Color.FromArgb(50, 50, 50), At(photo, 1, 1), 1);
 			Near(Color.Black, At(photo, 0, 0), 0);
 
-			Photo mask = Picture(4, 4, 0x00000000, new Rectangle(0, 0, 2, 4), 0x00FFFFFF);
+			Photo mask = Picture(3, 4, 0x00000000, new Rectangle(0, 0, 2, 4), 0x00FFFFFF);
 			photo.PasteEx(Picture(4, 4, 0x000000FF, Rectangle.Empty, 0), 0, 0, mask);
 			Near(Color.Red, At(photo, 0, 3), 0);
 			Near(Color.FromArgb(50, 50, 50), At(photo, 2, 2), 1);
+			Near(Color.Black, At(photo, 3, 3), 0);
 		}
 
 		[Fact]
@@ -99,7 +100,7 @@ namespace Tests
 			Near(Color.FromArgb(191, 191, 191), At(far, 15, 15), 0);
 
 			Photo scene = Picture(20, 20, 0x00404040, new Rectangle(10, 10, 10, 10), 0x00FFFFFF);
-			scene.Subtract(reference, Picture(20, 20, 0x0000FF00, Rectangle.Empty, 0), missing);
+			scene.Subtract(reference, Picture(10, 10, 0x0000FF00, Rectangle.Empty, 0), missing);
 			Near(Color.Lime, At(scene, 0, 0), 0);
 			Near(Color.White, At(scene, 15, 15), 0);
 		}
@@ -138,7 +139,7 @@ namespace Tests
 		public void TheFaceTrackerFindsTheColourItLearned()
 		{
 			FaceTracker tracker = new FaceTracker();
-			tracker.Init(Picture(100, 80, 0x00808080, new Rectangle(30, 20, 40, 40), 0x0060A0E0), 25, 15, 75, 65);
+			tracker.Init(Picture(70, 60, 0x00808080, new Rectangle(30, 20, 40, 40), 0x0060A0E0), 25, 15, 75, 65);
 			tracker.Update(Picture(100, 80, 0x00808080, new Rectangle(10, 40, 20, 30), 0x0060A0E0));
 			Assert.Equal(19, tracker.x);
 			Assert.Equal(80 - 54, tracker.y);

@@ -584,8 +584,10 @@ namespace MediaSpace
 
     private void sd_Entered(string instance)
     {
-      // Hashtable.Add throws if this instance already has a window.
-      videoForms.Add(instance, new VideoForm(this, sd, instance));
+      // An instance that already has a window, such as this one after a reconnect, is not
+      // entered again.
+      if (!videoForms.Contains(instance))
+        videoForms.Add(instance, new VideoForm(this, sd, instance));
     }
 
     private void sd_Exited(string instance)
@@ -647,9 +649,9 @@ namespace MediaSpace
 
     private void setFaceColoursMenuItem_Click(object sender, System.EventArgs e)
     {
-      // Needs at least one frame in lastFrameReceived. The region is computed from the camera size
-      // to match the guide box.
-      faceTracker.Init(lastFrameReceived, camera.Width / 4, camera.Height / 4, 3 * camera.Width / 4, 3 *camera.Height / 4);
+      // Needs at least one frame in lastFrameReceived. The region is computed from that frame's
+      // size to match the guide box.
+      faceTracker.Init(lastFrameReceived, lastFrameReceived.Width / 4, lastFrameReceived.Height / 4, 3 * lastFrameReceived.Width / 4, 3 *lastFrameReceived.Height / 4);
       faceTrackerHasBeenInitialised = true;
       showFaceTrackingBoundingBox = false;
     }

@@ -17,14 +17,14 @@ namespace Collabrary {
         private int halfLength;
         
         /// <summary>
-        /// Learns the commonest colour inside the box.
+        /// Learns the commonest colour inside the box, where it lies on the picture.
         /// </summary>
         public void Init(IPhoto p, int left, int lop, int right, int bottom) {
             PhotoClass photo = (PhotoClass)p;
             Hashtable counts = new Hashtable();
             int most = 0;
-            for (int y = lop; y < bottom; y++)
-                for (int x = left; x < right; x++) {
+            for (int y = Math.Max(0, lop); y < Math.Min(bottom, photo.Height); y++)
+                for (int x = Math.Max(0, left); x < Math.Min(right, photo.Width); x++) {
                     int pixel = photo.Pixel(x, y);
                     int count = counts.ContainsKey(pixel) ? (int)counts[pixel] + 1 : 1;
                     counts[pixel] = count;
