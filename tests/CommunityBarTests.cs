@@ -234,6 +234,8 @@ namespace Tests
 
 			Ui.Call(item, "deleteLbl_Click", item, EventArgs.Empty);
 			Ui.Wait(() => views[0].ItemViews.Count == 0 && views[1].ItemViews.Count == 0);
+			Assert.Equal(16, views[0].MinHeight);
+			Assert.Empty(views[0].Group.Items);
 
 			// Deleting a Video item at its master stops the camera's snapshots.
 			views[0].Group.CreateItem("Video");
@@ -248,6 +250,45 @@ namespace Tests
 			Assert.False(server.Contains(key + "/snapshot"));
 			ann.Close();
 			bob.Close();
+		});
+
+		[Fact]
+		public void FreedSpaceGrowsGroupsAndItemsAsFarAsItGoes() => Ui.Run(delegate
+		{
+			int port = Ui.Port();
+			Server(port);
+			Bar ann = Start("ann@x.org", "Ann", port);
+			CommunityView community = View(ann);
+			FieldInfo freespace = typeof(CommunityView).GetField("freespace", BindingFlags.Instance | BindingFlags.NonPublic);
+			community.Owner.CreateGroup("A");
+			community.Owner.CreateGroup("B");
+			Ui.Wait(() => GroupViews(ann).Count == 2);
+			GroupView[] views = (GroupView[]) new ArrayList(GroupViews(ann).Values).ToArray(typeof(GroupView));
+			foreach (int space in new int[] { 50, 16, 20 })
+			{
+				GroupView view = views[space == 20 ? 1 : 0];
+				int count = view.ItemViews.Count;
+				freespace.SetValue(community, space);
+				view.Group.CreateItem("Chat");
+				Ui.Wait(() => view.ItemViews.Count == count + 1);
+			}
+			Assert.Equal(new int[] { 82, 36 }, new int[] { views[0].Height, views[1].Height });
+
+			// An odd amount goes to two groups below their maximum, and no more.
+			community.ReleaseSpace(3);
+			Assert.Equal(82 + 36 + 3, views[0].Height + views[1].Height);
+
+			// With one item at its maximum or minimum, the other takes all of the change.
+			Panel items = Ui.Field<Panel>(views[0], "itemPanel");
+			foreach (int change in new int[] { 4, -20 })
+			{
+				views[0].Height += change;
+				int total = 0;
+				foreach (ItemView item in views[0].ItemViews)
+					total += item.Height;
+				Assert.Equal(items.Height, total);
+			}
+			ann.Close();
 		});
 
 		[Fact]

@@ -103,6 +103,7 @@ namespace CommunityBar
                 {
                     components.Dispose();
                 }
+                timer.Dispose();
             }
             base.Dispose( disposing );
         }
@@ -197,8 +198,9 @@ namespace CommunityBar
             // and has freespace to use
             bool done = false;
             this.groupPanel.SuspendLayout();
-            // Each pass grows every group below its MaxHeight by one pixel, spreading space
-            // evenly. It stops when a pass grows nothing or released reaches zero. Example:
+            // Each pass grows every group below its MaxHeight by one pixel while released lasts,
+            // taking it off the free space, so the space spreads evenly. It stops when a pass grows
+            // nothing or released reaches zero. Example:
             // released 10, two groups each 3 below max: three passes use 6, and the fourth changes
             // nothing and ends the loop.
             while (!done && released != 0)
@@ -208,11 +210,12 @@ namespace CommunityBar
                 // to that panel.
                 foreach (GroupView view in this.groupPanel.Controls)
                 {
-                    if (view.Height < view.MaxHeight)
+                    if (view.Height < view.MaxHeight && released > 0)
                     {
                         done = false;
                         view.Height += 1;
                         released -= 1;
+                        freespace -= 1;
                     }
                 }
             }

@@ -408,6 +408,7 @@ namespace CommunityBar
             // The removed view's height is handed back so the group and then the community can
             // reuse it.
             views.Remove(toDelete);
+            minHeight -= toDelete.MinHeight;
             itemPanel.Controls.Remove(toDelete);
             ReleaseSpace(toDelete.Height);
         }
@@ -424,29 +425,29 @@ namespace CommunityBar
             // to adjust.
             while (size > 0)
             {
+                int before = size;
                 // make each child grow and shrink
                 // based on size
                 foreach (ItemView view in itemPanel.Controls)
                     if (grow)
                     {
-                        if (view.Height < view.MaxHeight)
+                        if (view.Height < view.MaxHeight && size > 0)
                         {
                             view.Height += 1;
                             size--;
                         }
-                        if (view.Height == view.MaxHeight)
-                            size = 0;
                     }
                     else // shrinking
                     {
-                        if (view.Height > view.MinHeight)
+                        if (view.Height > view.MinHeight && size > 0)
                         {
                             view.Height -= 1;
                             size--;
                         }
-                        if (view.Height == view.MinHeight)
-                            size = 0;
                     }
+                // stop once no child can change any more
+                if (size == before)
+                    size = 0;
             }
             itemPanel.ResumeLayout(true);
         }

@@ -87,6 +87,7 @@ namespace CommunityBar
 				{
 					components.Dispose();
 				}
+				rkey.Close();
 			}
 			base.Dispose( disposing );
 		}

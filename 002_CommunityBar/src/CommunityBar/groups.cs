@@ -192,7 +192,14 @@ namespace CommunityBar
             }
             else if (reason == SubscriptionNotifyStyle.snsDelete)
             {
-                // On snsDelete, the removed item's key is taken from prev.
+                // On snsDelete, the removed item's key is taken from prev, and its stub leaves
+                // Items.
+                foreach (ItemStub item in items)
+                    if (item.Key == (string) prev)
+                    {
+                        items.Remove(item);
+                        break;
+                    }
                 ItemRemoveEventArgs e = new ItemRemoveEventArgs((string) prev);
                 OnDeleteItemChange(e);
             }
