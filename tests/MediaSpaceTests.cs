@@ -117,6 +117,9 @@ namespace Tests
 			VideoForm own = (VideoForm) new ArrayList(Windows(server).Values)[0];
 			Assert.Equal(Environment.UserName + "@" + Environment.MachineName, own.Text);
 			Ui.Wait(() => own.pictureBox1.Image != null);
+			Image first = own.pictureBox1.Image;
+			Ui.Wait(() => own.pictureBox1.Image != first);
+			Assert.Throws<ArgumentException>(() => first.Width);
 
 			MainForm client = Start();
 			Connect(client, "tcp://localhost:" + port);

@@ -486,8 +486,9 @@ namespace MediaSpace
       {
         background = new Photo();
         // The embedded image is loaded only once. LockBits asks for 24bpp RGB, and the finally
-        // block unlocks even if the paste throws.
-        System.Drawing.Bitmap bitmap = System.Drawing.Image.FromStream(typeof(MainForm).Assembly.GetManifestResourceStream("MediaSpace.Teebox.jpg")) as System.Drawing.Bitmap;
+        // block unlocks and frees the image and its stream even if the paste throws.
+        System.IO.Stream stream = typeof(MainForm).Assembly.GetManifestResourceStream("MediaSpace.Teebox.jpg");
+        System.Drawing.Bitmap bitmap = System.Drawing.Image.FromStream(stream) as System.Drawing.Bitmap;
         System.Drawing.Imaging.BitmapData bmd = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
                                                                 System.Drawing.Imaging.ImageLockMode.ReadWrite, 
                                                                 System.Drawing.Imaging.PixelFormat.Format24bppRgb);
@@ -498,6 +499,8 @@ namespace MediaSpace
         finally
         {
           bitmap.UnlockBits(bmd);
+          bitmap.Dispose();
+          stream.Close();
         }
         // Sized to the reference frame, which is set by the UpdateReferenceFrame call above.
         background.Resize(referenceFrame.Width, referenceFrame.Height, true);

@@ -105,8 +105,11 @@ namespace MediaSpace
 
     private void videoSubscription_Notified(string Key, string instance, object val, SubscriptionNotifyStyle reason, object prev)
     {
-      // Each notification carries a JPEG buffer, which is decoded and shown as the picture.
+      // Each notification carries a JPEG buffer, which is decoded and shown as the picture; the
+      // picture it replaces is freed.
+      Image shown = pictureBox1.Image;
       pictureBox1.Image = Image.FromHbitmap(jpeg.Decompress(val as Collabrary.Buffer).Hbitmap);
+      if (shown != null) shown.Dispose();
     }
 
     private void nameSubscription_Notified(string Key, string instance, object val, SubscriptionNotifyStyle reason, object prev)
