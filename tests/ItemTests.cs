@@ -71,6 +71,9 @@ namespace Tests
 			PictureBox tile = (PictureBox) video[1].GetTile(new Size(172, 144));
 			Ui.Wait(() => tile.Image != null);
 			Assert.Equal(new Size(320, 240), tile.Image.Size);
+			Image first = tile.Image;
+			Ui.Wait(() => tile.Image != first);
+			Assert.Throws<ArgumentException>(() => first.Width);
 			Assert.True(sds[1]["/items/i/snapshot"] is Collabrary.Buffer);
 			video[0].StopItem();
 		});

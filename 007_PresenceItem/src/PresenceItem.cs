@@ -75,20 +75,25 @@ namespace PresenceItem
         {
             // Starts as a blank bitmap so that if decoding throws, the caught exception still
             // leaves all three views with an image.
+            Image shown = medium.Image;
             Image img = new Bitmap(imageWidth, imageHeight);
             try
             {
                 JPEG compressor = new JPEGClass();
                 Photo photo = (Photo) compressor.Decompress((Collabrary.Buffer) val);
-                img = Image.FromHbitmap(photo.Hbitmap);
+                Image decoded = Image.FromHbitmap(photo.Hbitmap);
+                img.Dispose();
+                img = decoded;
             }
             catch (Exception)
             {
             }
-            // All three boxes show the same Image instance.
+            // All three boxes show the same Image instance; the one shown before is freed.
             medium.Image = img;
             large.Image = img;
             hugePic.Image = img;
+            if (shown != null)
+                shown.Dispose();
         }
 
         public void SeparateItem()
