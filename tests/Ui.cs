@@ -16,7 +16,7 @@ namespace Tests
 		{
 			// The bar reads its items from items/ under the folder it starts in.
 			string tests = AppDomain.CurrentDomain.BaseDirectory;
-			System.IO.Directory.SetCurrentDirectory(System.IO.Path.Combine(tests, "../../../../002_CommunityBar/bin", new System.IO.DirectoryInfo(tests).Parent.Name));
+			System.IO.Directory.SetCurrentDirectory(System.IO.Path.Combine(tests, "../../../../CommunityBar/bin", new System.IO.DirectoryInfo(tests).Parent.Name));
 		}
 
 		static Thread thread;
