@@ -209,7 +209,7 @@ namespace Tests
 			Assert.Equal(20, item.Height);
 			Assert.Equal(36, views[0].Height);
 
-			Ui.Call(item, "titleLbl_MouseEnter", item, EventArgs.Empty);
+			Ui.Call(item, "itemView_MouseEnter", item, EventArgs.Empty);
 			Assert.True(ann.TransientHost.Visible);
 			Assert.IsType<ItemToolTipView>(ann.TransientHost.Controls[0]);
 			Assert.Equal(ann.Left, ann.TransientHost.Right);

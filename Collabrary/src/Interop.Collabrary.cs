@@ -320,7 +320,7 @@ namespace Collabrary {
         
         [DispId(1)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
-        public virtual extern void Init([In()] [MarshalAs(UnmanagedType.Interface)] IPhoto p, [In()] int left, [In()] int lop, [In()] int right, [In()] int bottom);
+        public virtual extern void Init([In()] [MarshalAs(UnmanagedType.Interface)] IPhoto p, [In()] int left, [In()] int top, [In()] int right, [In()] int bottom);
         
         [DispId(2)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]

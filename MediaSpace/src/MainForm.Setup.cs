@@ -33,7 +33,7 @@ namespace MediaSpace
       if (openFileDialog1.ShowDialog(this) == DialogResult.OK)
       {
         videoSource = new MultimediaFile();
-        videoSource.Video += new MultimediaFileEvents_VideoEventHandler(mf_Video);
+        videoSource.Video += new MultimediaFileEvents_VideoEventHandler(videoSource_Video);
         videoSource.Open(openFileDialog1.FileName);
         useVideoFileMenuItem.Enabled = true;
         closeVideoFileMenuItem.Enabled = true;

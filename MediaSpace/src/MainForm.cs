@@ -30,14 +30,14 @@ namespace MediaSpace
     private MenuItem showFaceBoundingBoxMenuItem;
     private MenuItem setFaceColoursMenuItem;
     private MenuItem faceTrackingBlurMenuItem;
-    private MenuItem menuItem3;
+    private MenuItem videoMenuItem;
     private MenuItem useCameraMenuItem;
     private MenuItem openVideoFileMenuItem;
     private OpenFileDialog openFileDialog1;
     private MenuItem menuItem5;
     private MenuItem useVideoFileMenuItem;
     private MenuItem closeVideoFileMenuItem;
-    private MenuItem menuItem6;
+    private MenuItem helpMenuItem;
     private MenuItem aboutMenuItem;
     private System.ComponentModel.IContainer components;
 
@@ -109,7 +109,7 @@ namespace MediaSpace
       this.menuItem2 = new System.Windows.Forms.MenuItem();
       this.showFaceBoundingBoxMenuItem = new System.Windows.Forms.MenuItem();
       this.setFaceColoursMenuItem = new System.Windows.Forms.MenuItem();
-      this.menuItem3 = new System.Windows.Forms.MenuItem();
+      this.videoMenuItem = new System.Windows.Forms.MenuItem();
       this.useCameraMenuItem = new System.Windows.Forms.MenuItem();
       this.useVideoFileMenuItem = new System.Windows.Forms.MenuItem();
       this.menuItem5 = new System.Windows.Forms.MenuItem();
@@ -119,7 +119,7 @@ namespace MediaSpace
       this.forceGCTimer = new System.Windows.Forms.Timer(this.components);
       this.statusBar1 = new System.Windows.Forms.StatusBar();
       this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
-      this.menuItem6 = new System.Windows.Forms.MenuItem();
+      this.helpMenuItem = new System.Windows.Forms.MenuItem();
       this.aboutMenuItem = new System.Windows.Forms.MenuItem();
       this.SuspendLayout();
       // 
@@ -128,9 +128,9 @@ namespace MediaSpace
       this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.mediaSpaceMenuItem,
             this.privacyMenuItem,
-            this.menuItem3,
+            this.videoMenuItem,
             this.windowMenuItem,
-            this.menuItem6});
+            this.helpMenuItem});
       // 
       // mediaSpaceMenuItem
       // 
@@ -245,16 +245,16 @@ namespace MediaSpace
       this.setFaceColoursMenuItem.Text = "Set Face Colours";
       this.setFaceColoursMenuItem.Click += new System.EventHandler(this.setFaceColoursMenuItem_Click);
       // 
-      // menuItem3
+      // videoMenuItem
       // 
-      this.menuItem3.Index = 2;
-      this.menuItem3.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+      this.videoMenuItem.Index = 2;
+      this.videoMenuItem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.useCameraMenuItem,
             this.useVideoFileMenuItem,
             this.menuItem5,
             this.openVideoFileMenuItem,
             this.closeVideoFileMenuItem});
-      this.menuItem3.Text = "&Video";
+      this.videoMenuItem.Text = "&Video";
       // 
       // useCameraMenuItem
       // 
@@ -312,12 +312,12 @@ namespace MediaSpace
       // 
       this.openFileDialog1.Filter = "Video Fies (*.avi)|*.avi";
       // 
-      // menuItem6
+      // helpMenuItem
       // 
-      this.menuItem6.Index = 4;
-      this.menuItem6.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+      this.helpMenuItem.Index = 4;
+      this.helpMenuItem.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.aboutMenuItem});
-      this.menuItem6.Text = "Help";
+      this.helpMenuItem.Text = "Help";
       // 
       // aboutMenuItem
       // 
@@ -509,8 +509,8 @@ namespace MediaSpace
     }
 
     /// <summary>
-    /// Also receives frames from a video file through mf_Video. The privacy modes change the frame
-    /// in place, so peers receive the filtered image.
+    /// Also receives frames from a video file through videoSource_Video. The privacy modes change the
+    /// frame in place, so peers receive the filtered image.
     /// </summary>
     private void camera_Captured(IPhoto Frame)
     {
@@ -676,7 +676,7 @@ namespace MediaSpace
       }
     }
 
-    private void mf_Video(int position, IPhoto Frame)
+    private void videoSource_Video(int position, IPhoto Frame)
     {
       camera_Captured(Frame);
     }

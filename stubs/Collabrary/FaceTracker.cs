@@ -19,11 +19,11 @@ namespace Collabrary {
         /// <summary>
         /// Learns the commonest colour inside the box, where it lies on the picture.
         /// </summary>
-        public void Init(IPhoto p, int left, int lop, int right, int bottom) {
+        public void Init(IPhoto p, int left, int top, int right, int bottom) {
             PhotoClass photo = (PhotoClass)p;
             Hashtable counts = new Hashtable();
             int most = 0;
-            for (int y = Math.Max(0, lop); y < Math.Min(bottom, photo.Height); y++)
+            for (int y = Math.Max(0, top); y < Math.Min(bottom, photo.Height); y++)
                 for (int x = Math.Max(0, left); x < Math.Min(right, photo.Width); x++) {
                     int pixel = photo.Pixel(x, y);
                     int count = counts.ContainsKey(pixel) ? (int)counts[pixel] + 1 : 1;

@@ -57,7 +57,7 @@ namespace Collabrary {
     
     public interface IFaceTracker {
         
-        void Init(IPhoto p, int left, int lop, int right, int bottom);
+        void Init(IPhoto p, int left, int top, int right, int bottom);
         
         void Update(IPhoto p);
         

@@ -90,7 +90,7 @@ namespace CommunityBar
             this.connectBtn.Size = new System.Drawing.Size(300, 300);
             this.connectBtn.TabIndex = 0;
             this.connectBtn.Text = "(Not Connected) Connect to Server";
-            this.connectBtn.Click += new System.EventHandler(this.button1_Click);
+            this.connectBtn.Click += new System.EventHandler(this.connectBtn_Click);
             // 
             // CommunityBar
             // 
@@ -154,7 +154,7 @@ namespace CommunityBar
             string details, out int retries)
         {
             // On close the community view is dropped and the button is shown again, so the user
-            // can reconnect through button1_Click.
+            // can reconnect through connectBtn_Click.
             Controls.Remove(communityView);
             communityView = null;
             this.connectBtn.Text = "(Connect Failed) Connect to Server";
@@ -183,7 +183,7 @@ namespace CommunityBar
 
         #endregion		
 
-        private void button1_Click(object sender, System.EventArgs e)
+        private void connectBtn_Click(object sender, System.EventArgs e)
         {
             connectBtn.Text = "Connecting...";
             connectBtn.Enabled = false;

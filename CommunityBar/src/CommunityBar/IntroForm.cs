@@ -47,33 +47,33 @@ namespace CommunityBar
             // separate existence check.
             rkey = Registry.CurrentUser;
             rkey = rkey.CreateSubKey(registryRoot);
-            String stuff;
+            String value;
             
             // A value that was never saved comes back null and falls back to the default shown in
             // its box.
-            stuff = (String) rkey.GetValue("email");
-            if(stuff == null)
+            value = (String) rkey.GetValue("email");
+            if(value == null)
                 emailText.Text = "guest@anonymous.com";
             else
-                emailText.Text = stuff;
+                emailText.Text = value;
 
-            stuff = (String) rkey.GetValue("displayName");
-            if(stuff == null)
+            value = (String) rkey.GetValue("displayName");
+            if(value == null)
                 nameText.Text = "anonymous";
             else
-                nameText.Text = stuff;
+                nameText.Text = value;
 
-            stuff = (String) rkey.GetValue("serverLocation");
-            if(stuff == null)
+            value = (String) rkey.GetValue("serverLocation");
+            if(value == null)
                 locationText.Text = "server.example";
             else
-                locationText.Text = stuff;
+                locationText.Text = value;
 
-            stuff = (String) rkey.GetValue("serverName");
-            if(stuff == null)
+            value = (String) rkey.GetValue("serverName");
+            if(value == null)
                 serverNameText.Text = "23";
             else
-                serverNameText.Text = stuff;
+                serverNameText.Text = value;
 		}
 
 		/// <summary>

@@ -86,13 +86,13 @@ namespace CommunityBar
 			TypeFilter interfaceFilter = new TypeFilter(MyInterfaceFilter);
 
 			string [] dllList = Directory.GetFiles(itemDirectory, "*.dll");
-			Assembly ass;
+			Assembly assembly;
 			foreach(string name in dllList)
 			{
 				try
 				{
-					ass = Assembly.LoadFile(name);
-					Type[] types = ass.GetTypes();
+					assembly = Assembly.LoadFile(name);
+					Type[] types = assembly.GetTypes();
 
 					foreach(Type type in types)
 					{

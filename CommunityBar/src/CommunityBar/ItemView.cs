@@ -116,8 +116,8 @@ namespace CommunityBar
             this.ShpMine.Size = new System.Drawing.Size(8, 8);
             this.ShpMine.TabIndex = 3;
             this.ShpMine.TabStop = false;
-            this.ShpMine.MouseEnter += new System.EventHandler(this.titleLbl_MouseEnter);
-            this.ShpMine.MouseLeave += new System.EventHandler(this.titleLbl_MouseLeave);
+            this.ShpMine.MouseEnter += new System.EventHandler(this.itemView_MouseEnter);
+            this.ShpMine.MouseLeave += new System.EventHandler(this.itemView_MouseLeave);
             // 
             // ItemView
             // 
@@ -135,7 +135,7 @@ namespace CommunityBar
         /// Reuses one preview for every hover and only refreshes it after the first. InTile tells
         /// the shared tooltip the pointer is on a tile.
         /// </summary>
-        private void titleLbl_MouseEnter(object sender, System.EventArgs e) {
+        private void itemView_MouseEnter(object sender, System.EventArgs e) {
             Debug.WriteLine("entered");
             mouseInside = true;
             BarToolTip tooltip = groupView.CommunityView.TransientView;
@@ -151,7 +151,7 @@ namespace CommunityBar
             groupView.MouseInside = true;
         }
 
-        private void titleLbl_MouseLeave(object sender, System.EventArgs e) {
+        private void itemView_MouseLeave(object sender, System.EventArgs e) {
             this.groupView.CommunityView.TransientView.InTile = false;
             Debug.WriteLine("exited");
             groupView.MouseInside = false;
@@ -220,8 +220,8 @@ namespace CommunityBar
         /// it.
         /// </summary>
         private void MouseEvents(Control component) {
-            component.MouseEnter +=new EventHandler(titleLbl_MouseEnter);
-            component.MouseLeave +=new EventHandler(titleLbl_MouseLeave);
+            component.MouseEnter +=new EventHandler(itemView_MouseEnter);
+            component.MouseLeave +=new EventHandler(itemView_MouseLeave);
             component.DoubleClick +=new EventHandler(itemView_DoubleClick);
             foreach(Control c in component.Controls)
                 MouseEvents(c);

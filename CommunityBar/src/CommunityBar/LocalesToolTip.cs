@@ -131,11 +131,11 @@ namespace CommunityBar
         private void membershipList_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e) {
             if(checkEventsOn) {
                 if(e.NewValue == CheckState.Checked) {
-                    Group newGrp = (Group)membershipList.Items[e.Index];
-                    newGrp.AddMember(community.Owner);
+                    Group group = (Group)membershipList.Items[e.Index];
+                    group.AddMember(community.Owner);
                 } else if(e.NewValue == CheckState.Unchecked) {
-                    Group newGrp = (Group)membershipList.Items[e.Index];
-                    newGrp.RemoveMember(community.Owner);
+                    Group group = (Group)membershipList.Items[e.Index];
+                    group.RemoveMember(community.Owner);
                 }
             }
         }

@@ -60,9 +60,9 @@ namespace CommunityBar
         {
             // Each group lives under /groups/ with a fresh GUID as its key. The node's value is
             // the group name, which Name reads back, and the owner's key is stored under member#.
-            string ikey = "/groups/" + sd.NewGuid();
-            sd[ikey] = groupName;
-            sd[ikey + "/member#"] = owner.Key;
+            string groupKey = "/groups/" + sd.NewGuid();
+            sd[groupKey] = groupName;
+            sd[groupKey + "/member#"] = owner.Key;
         }
         #endregion
 

@@ -220,20 +220,20 @@ namespace MeldaRel.AppBars {
 			
 			// Factors below 1 darken the base colour; factors of 1 and above blend it towards
 			// white.
-			float[] pxyz = new float[]
+			float[] factors = new float[]
 				    		{
 				    			0.5F, 0.7F, 0.9F, 1.1F, 1.15F, 1.2F, 1.25F
 				    		};
-			Color[] res = new Color[pxyz.Length];
-			for(int i = 0; i < pxyz.Length; i++) {
-       			if(pxyz[i] < 1) res[i] =
-						Color.FromArgb(Math.Min(255, (int) (c.R * pxyz[i])),
-								Math.Min(255, (int) (c.G * pxyz[i])),
-								Math.Min(255, (int) (c.B* pxyz[i])));
+			Color[] res = new Color[factors.Length];
+			for(int i = 0; i < factors.Length; i++) {
+       			if(factors[i] < 1) res[i] =
+						Color.FromArgb(Math.Min(255, (int) (c.R * factors[i])),
+								Math.Min(255, (int) (c.G * factors[i])),
+								Math.Min(255, (int) (c.B* factors[i])));
 				else {
 					// t is the share of the base colour that is kept, e.g. 1.2 gives t 0.8 and
 					// adds 51 of white, so a channel of 100 becomes 131.
-					float t = (float) (2 - pxyz[i]);
+					float t = (float) (2 - factors[i]);
 					float u = (float) (255F * (1F - t));
 					res[i] = Color.FromArgb(
 								Math.Min(255, (int) (u + t * c.R)),
