@@ -118,8 +118,7 @@ namespace ChatItem
     {
 			// Runs on remote changes; setting the boxes' Text here goes through whichever
 			// TextChanged handlers are attached.
-			string newText = (string)val;
-			UpdateText(newText);
+			UpdateText((string)val);
 
 			// Red marks a change made elsewhere; GetTransientFocus turns it yellow again.
 			tile.Change();

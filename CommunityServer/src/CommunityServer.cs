@@ -142,11 +142,9 @@ namespace CommunityServer
 			string groupkey = Key.Substring(0, pos);
 			if (reason == SubscriptionNotifyStyle.snsPut)
 				this.AddPerson(groupkey, (string) val);
-		    else if (reason == SubscriptionNotifyStyle.snsDelete)
-				{
-					// Remove the tree node and remove from the treeNodes collection.
-					TreeNode parent = (TreeNode) treeNodes[groupkey];
-
+			else if (reason == SubscriptionNotifyStyle.snsDelete)
+			{
+				// Remove the tree node and remove from the treeNodes collection.
 				// The prev value is the key of the person who left.
 				string person = (string) prev;
 				// Member nodes are keyed by the group key concatenated with the person key,
@@ -186,11 +184,11 @@ namespace CommunityServer
 					// therefore relabeled.
 					if (((string) k).EndsWith(personKey))
 					{
-						TreeNode n = (TreeNode) treeNodes[(string) k];
+						TreeNode n = (TreeNode) treeNodes[k];
 					
 						// This is one of the keys
 						string name = (string) sd[personKey];
-						n.Text = name + " (" + (string) val + ")";
+						n.Text = name + " (" + val + ")";
 					}
 				}
 			}

@@ -452,7 +452,7 @@ namespace MediaSpace
       diff.Subtract(referenceFrame, missing, missing);
       // PSNR is scaled so 40 maps to 1 and larger values clamp to 1. For example, 20 gives 0.5,
       // which is stored as ±0.5 depending on sign.
-      history[history.Length - 1] = (float)(sign * Math.Min(1, Math.Abs(diff.PSNR) / 40));
+      history[history.Length - 1] = sign * Math.Min(1, Math.Abs(diff.PSNR) / 40);
       sign *= -1;
       // Blends the reference 0.6 toward the current frame, so the next diff measures change since
       // recent frames.
@@ -575,8 +575,7 @@ namespace MediaSpace
       }
       else if (!graceful)
       {
-        string serverUrl = Url;
-        serverUrl = sd.PromptForUrl(serverUrl);
+        string serverUrl = sd.PromptForUrl(Url);
         if (string.Empty != serverUrl)
         {
           disconnectMenuItem.Enabled = true;

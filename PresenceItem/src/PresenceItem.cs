@@ -114,8 +114,8 @@ namespace PresenceItem
             // The image ratio is 144/172, about 0.837. A lower requested ratio means the space is
             // wider than the image, so height is the limit. For 200x100 (0.5), the tile becomes
             // 100 high and 172*100/144 = 119 wide.
-            float aspect = (imageHeight * 1.0f) / imageWidth;
-            float requestAspect = ((float)size.Height)/((float)size.Width);
+            float aspect = (float)imageHeight / imageWidth;
+            float requestAspect = (float)size.Height / size.Width;
             if (requestAspect < aspect)
             {
                 medium.Height = size.Height;

@@ -306,7 +306,7 @@ namespace CommunityBar
             {
                 // Only the first item with the mouse inside changes focus.
                 foreach (ItemView view in itemPanel.Controls)
-                    if (view.MouseInside == true)
+                    if (view.MouseInside)
                     {
                         view.ChangeFocus();
                         break;

@@ -45,8 +45,7 @@ namespace CommunityBar
             ok = false;
             // CreateSubKey opens the key or makes it on first run, so the reads below never need a
             // separate existence check.
-            rkey = Registry.CurrentUser;
-            rkey = rkey.CreateSubKey(registryRoot);
+            rkey = Registry.CurrentUser.CreateSubKey(registryRoot);
             String value;
             
             // A value that was never saved comes back null and falls back to the default shown in

@@ -33,7 +33,6 @@ namespace CommunityBar
 		{
 			itemTypes = new Hashtable();
 			this.sd = sd;
-			this.owner = owner;
 
 			// Item libraries are looked up in an "items" folder under the current working
 			// directory, so changing that directory changes which types load.
@@ -66,8 +65,7 @@ namespace CommunityBar
 		public IItem MakeItem(string key, string type, bool master)
 		{
 			ConstructorInfo ci = ((Type) itemTypes[type]).GetConstructor(Type.EmptyTypes);
-			ConstructorInfo cii = ci;
-			IItem result = cii.Invoke(new object[] {}) as IItem;
+			IItem result = ci.Invoke(new object[] {}) as IItem;
 
 			result.StartItem(sd, key, master);
 

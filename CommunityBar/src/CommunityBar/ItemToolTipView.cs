@@ -25,10 +25,7 @@ namespace CommunityBar
 			InitializeComponent();
             this.tooltip = tooltip;
             this.item = item;
-		    Person p = this.item.Owner;
-            // This local hides the field; the field is set only inside SetView.
-            Control view = this.item.GetTransientFocus();
-            SetView(view);
+            SetView(this.item.GetTransientFocus());
 		}
 
         /// <summary>

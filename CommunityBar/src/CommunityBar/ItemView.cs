@@ -209,9 +209,8 @@ namespace CommunityBar
         }
 
         private void displayItemView() {
-            Control view = item.GetTile(Size);
-            MouseEvents(view);
-            this.itemView = view;
+            itemView = item.GetTile(Size);
+            MouseEvents(itemView);
             Controls.Add(itemView);
         }
 

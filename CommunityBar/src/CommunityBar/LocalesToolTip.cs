@@ -116,10 +116,8 @@ namespace CommunityBar
             // taken as a join or leave.
             checkEventsOn = false;
             membershipList.Items.Clear();
-            bool flag;
             foreach(Group g in community.Owner.AllGroups) {
-                flag = g.ContainsMember(community.Owner);
-                membershipList.Items.Add(g, flag);
+                membershipList.Items.Add(g, g.ContainsMember(community.Owner));
             }
             checkEventsOn = true;
         }
@@ -152,8 +150,7 @@ namespace CommunityBar
             // The name is passed exactly as typed; empty or repeated names are not filtered here.
             // The box then resets to its prompt text.
             if(e.KeyCode == Keys.Enter) {
-                String name = newGrpEntry.Text;
-                community.Owner.CreateGroup(name);
+                community.Owner.CreateGroup(newGrpEntry.Text);
                 newGrpEntry.Text = "[New Space Name]";
             }
         }

@@ -42,8 +42,7 @@ namespace CommunityBar
 		public void AddGroup(Group group)
 		{
 			// Links the group under this person's "/group#" entry, as items are linked to groups.
-			string groupKey = key + "/group#";
-			sd[groupKey] = group.Key;
+			sd[key + "/group#"] = group.Key;
 		}
 
 		public void RemoveGroup(Group group)

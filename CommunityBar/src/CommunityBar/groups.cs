@@ -102,8 +102,7 @@ namespace CommunityBar
         {
             get 
             {
-                string name = (string) sd[Key];
-                return name;
+                return (string) sd[Key];
             }
         }
 
@@ -166,9 +165,8 @@ namespace CommunityBar
         public void DeleteGroup()
         {
             // cleanup the items
-            ArrayList _items = Items;
             // Items are deleted while the group node still exists; clearing the node comes last.
-            foreach (ItemStub item in _items)
+            foreach (ItemStub item in Items)
             {
                 item.Delete();
             }

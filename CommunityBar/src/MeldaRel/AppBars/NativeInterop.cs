@@ -233,8 +233,8 @@ namespace MeldaRel.AppBars {
 				else {
 					// t is the share of the base colour that is kept, e.g. 1.2 gives t 0.8 and
 					// adds 51 of white, so a channel of 100 becomes 131.
-					float t = (float) (2 - factors[i]);
-					float u = (float) (255F * (1F - t));
+					float t = 2 - factors[i];
+					float u = 255F * (1F - t);
 					res[i] = Color.FromArgb(
 								Math.Min(255, (int) (u + t * c.R)),
 								Math.Min(255, (int) (u + t * c.G)),
