@@ -24,7 +24,7 @@ namespace MeldaRel.AppBars
             cbSize      = Marshal.SizeOf(typeof(APPBARDATA));
             // The shell sends appbar notifications to the window with this message id, so the
             // window procedure must test for the same value.
-            uCallbackMessage = 0xABD0;
+            uCallbackMessage = (int) WindowMessage.WM_APPBAR;
             hWnd        = hwnd;
             uEdge       = 0;
             rc          = new RECT();
