@@ -50,7 +50,7 @@ namespace CommunityBar
         #endregion
 
         /// <summary>
-        /// Constructor for the Communitiy view.
+        /// Constructor for the Community view.
         /// </summary>
         /// <param name="sd">The shared dictionary</param>
         /// <param name="bar">The parent bar</param>

@@ -7,7 +7,7 @@ using MeldaRel.AppBars;
 namespace CommunityBar
 {
 	/// <summary>
-	/// Summary description for GroupTransientView.
+	/// Summary description for GroupToolTipView.
 	/// </summary>
 	public class GroupToolTipView : System.Windows.Forms.UserControl
 	{

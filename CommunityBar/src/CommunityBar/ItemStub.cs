@@ -35,7 +35,7 @@ namespace CommunityBar
 			requirements["owner"] = owner.Key;
 			requirements["group"] = group.Key;
 
-			// Now make ouridea entry
+			// Now make its details entry
 			sd[key+"/details"] = requirements;
 
 			// Now link it into the group
