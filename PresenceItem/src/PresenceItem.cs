@@ -66,11 +66,10 @@ namespace PresenceItem
         private void camera_Captured(IPhoto frame)
         {
             JPEG compressor = new JPEGClass();
-            Collabrary.Buffer b = compressor.Compress(frame);
-            sd[path + "/snapshot"] = b;
+            sd[path + "/snapshot"] = compressor.Compress(frame);
         }
 
-        private void imageSub_Notified(string path, string instance,
+        private void imageSub_Notified(string Key, string instance,
             object val, SubscriptionNotifyStyle reason, object prev)
         {
             // Starts as a blank bitmap so that if decoding throws, the caught exception still

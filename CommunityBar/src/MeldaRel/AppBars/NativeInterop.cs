@@ -136,7 +136,7 @@ namespace MeldaRel.AppBars {
 			bool themedDrawingSuccess = (PlatformID.Win32NT == Environment.OSVersion.Platform) &&
 				(Environment.OSVersion.Version.Major > 5 ||
 				(Environment.OSVersion.Version.Major == 5 &&
-				 (Environment.OSVersion.Version.Minor < 1) == false));
+				 !(Environment.OSVersion.Version.Minor < 1)));
 			if( themedDrawingSuccess)
 			{// we are on XP, so let's draw a themed close button.
 				IntPtr hTheme = Win32.OpenThemeData(hwnd, "WINDOW");
